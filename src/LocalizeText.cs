@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LocalizeText : MonoBehaviour {
+    public string text_ru;
+    private void Awake() {
+        // Only Russian systems replace the text; all others keep the text set on the component.
+        // Writing NEWLINE in the field gives a line break.
+        if(Application.systemLanguage.ToString() == "Russian")
+            GetComponent<Text>().text = text_ru.Replace("NEWLINE","\n");
+    }
+}
