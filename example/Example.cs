@@ -192,7 +192,7 @@ public class Scene {
             tap.handler();
             Engine.Frame();
         } else
-            return (tap.button ? "not on the screen: " : "unknown command: ") + line + "\n";
+            return (tap.button ? "not tappable now: " : "unknown command: ") + line + "\n";
         return show();
     }
 

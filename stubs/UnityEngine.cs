@@ -17,7 +17,11 @@ namespace UnityEngine {
       set { if (this is Component c) c.gameObject.name = value; else objName = value; }
     }
     public static implicit operator bool (Object o) { return o != null && !o.destroyed; }
-    public static T Instantiate<T> (T original) where T : Object { return (T) (Object) ((GameObject) (Object) original).clone (null); }
+    public static T Instantiate<T> (T original) where T : Object {
+      var copy = ((GameObject) (Object) original).clone (null);
+      copy.name += "(Clone)";
+      return (T) (Object) copy;
+    }
     public static void Destroy (Object obj, float t = 0) { Engine.destroys.Add ((Time.time + t, obj)); }
     internal virtual void destroy () { destroyed = true; onDestroy?.Invoke (); }
   }
@@ -66,7 +70,7 @@ namespace UnityEngine {
       foreach (Transform child in transform.children.ToList ()) child.gameObject.refresh ();
     }
     internal GameObject clone (Transform parent) {
-      var copy = new GameObject (name + "(Clone)", transform.GetType ());
+      var copy = new GameObject (name, transform.GetType ());
       copy.active = active;
       copy.transform.SetParent (parent);
       copy.transform.localPosition = transform.localPosition;
