@@ -46,11 +46,11 @@ public class FireTests : GameTest {
         run("FireMode.btnDownShot");
         Assert.True(weapon.stateObjList[1].activeSelf);
         Assert.Equal("3/3", ammo);
-        run("FireMode.btnUpShot");
+        run("FireMode.btnUpShot", "wait 0.1");
         Assert.Equal("2/3", ammo);
         Assert.Equal(2, coins);
         Assert.Equal(0, count("sound: blast"));
-        run("wait 0.2");
+        run("wait 0.1");
         Assert.Equal(1, count("sound: blast"));
         Assert.Equal(1, count("vibrate 175 ms"));
         Assert.True(weapon.stateObjList[0].activeSelf);
@@ -89,6 +89,11 @@ public class FireTests : GameTest {
         Assert.Equal("11/12", ammo);
         run("wait 0.4");
         Assert.Equal("12/12", ammo);
+        scene.fireMode.ammoCurrent.Value = 1;
+        run("FireMode.btnDownShot", "wait 0.3", "FireMode.btnDownShot");
+        Assert.Equal("0/12", ammo);
+        run("wait 0.4");
+        Assert.Equal("12/12", ammo);
         run("UI.btnBack");
         PlayerPrefs.SetInt("item6", 1);
         restart();
@@ -111,7 +116,7 @@ public class FireTests : GameTest {
         Assert.Equal("aim_on", scene.fireMode.aimImage.sprite.name);
         Assert.Equal(1.5f, scene.webCam.rawImage.transform.localScale.x);
         run("FireMode.btnAim", "FireMode.btnGreen", "FireMode.btnLaser");
-        Assert.Equal(1, count("sound: aim_on") + count("sound: aim_off") - 1);
+        Assert.Equal(1, count("sound: aim_on") * count("sound: aim_off"));
         Assert.Same(scene.fireMode.greenMat, scene.webCam.rawImage.material);
         Assert.Same(scene.fireMode.greenMat, weapon.stateObjList[0].GetComponent<UnityEngine.UI.Image>().material);
         Assert.True(weapon.laserObjList[0].activeSelf);
