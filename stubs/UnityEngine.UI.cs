@@ -3,7 +3,7 @@ namespace UnityEngine.UI {
   public class Graphic : Behaviour { public Material material; }
   public class Text : Graphic { public string text = ""; }
   public class Image : Graphic {
-    public enum Type { Simple, Sliced, Tiled, Filled }
+    public enum Type { Simple, Sliced }
     public Sprite sprite;
     public Type type;
   }

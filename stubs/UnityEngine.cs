@@ -30,7 +30,6 @@ namespace UnityEngine {
     internal readonly List<Component> components = new List<Component> ();
     bool active = true;
     public Transform transform { get; private set; }
-    public GameObject gameObject { get { return this; } }
     public GameObject (string name, params Type[] types) {
       this.name = name;
       attach (new Transform ());
@@ -176,7 +175,7 @@ namespace UnityEngine {
     // Like Unity, each renderer gets its own material on first use.
     public Material material { get { return instance ??= new Material { name = name }; } }
   }
-  public enum ForceMode { Force, Impulse }
+  public enum ForceMode { Impulse }
   public class Rigidbody : Component {
     public Vector3 force, torque;
     public void AddForce (Vector3 f, ForceMode mode) { force = force + f; }
@@ -244,7 +243,6 @@ namespace UnityEngine {
     public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z); }
     public static Vector3 operator - (Vector3 a, Vector3 b) { return new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z); }
     public static Vector3 operator * (Vector3 a, float d) { return new Vector3 (a.x * d, a.y * d, a.z * d); }
-    public override string ToString () { return "(" + x + ", " + y + ", " + z + ")"; }
   }
   public struct Vector4 {
     public float x, y, z, w;
@@ -319,7 +317,7 @@ namespace UnityEngine {
   public static class Screen {
     public static int sleepTimeout, width = 1280, height = 720;
   }
-  public enum KeyCode { Escape, Return }
+  public enum KeyCode { Escape }
   public static class Input {
     internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode> ();
     public static bool GetKeyDown (KeyCode key) { return down.Contains (key); }
