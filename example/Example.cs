@@ -60,7 +60,6 @@ public class Scene {
             image(lockBtn.transform, "lock", "lock");
             text(lockBtn.transform, "cost", "");
             ui.lockBtnList.Add(lockBtn);
-            game.weaponList.Add(weapon(type));
             game.openItemList.Add(i < 2);
             game.castList.Add(i < 2 ? 0 : i * 100);
         }
@@ -75,8 +74,9 @@ public class Scene {
         var screen = ui.gameCanvasGroup = make("game", canvas, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
         fireMode = screen.gameObject.AddComponent<FireMode>();
         fireMode.game = game;
-        foreach (var w in game.weaponList) w.transform.SetParent(screen.transform);
         var s = screen.transform;
+        foreach (Weapon.Type type in Enum.GetValues(typeof(Weapon.Type)))
+            game.weaponList.Add(weapon(type, s));
         fireMode.ammoText = text(s, "ammo", "");
         ui.coin2Text = text(s, "coins", "");
         fireMode.aimImage = button(s, "FireMode.btnAim", fireMode.btnAim, "aim_off").image;
@@ -126,8 +126,8 @@ public class Scene {
     }
 
     // Weapon numbers follow the type order; the one at 3 fires two rounds a shot.
-    Weapon weapon(Weapon.Type type) {
-        var w = make(type + "", null, typeof(Weapon)).GetComponent<Weapon>();
+    Weapon weapon(Weapon.Type type, Transform screen) {
+        var w = make(type + "", screen, typeof(Weapon)).GetComponent<Weapon>();
         w.type = type;
         w.ammo = new[] { 12, 6, 30, 8, 5, 1, 10, 3 }[(int) type];
         w.timeShot = new[] { 0.2f, 0.3f, 0.1f, 0.5f, 1f, 1f, 0.3f, 1f }[(int) type];
@@ -155,7 +155,6 @@ public class Scene {
 
     GameObject make(string name, Transform parent, params Type[] types) {
         var o = new GameObject(name);
-        o.SetActive(parent != null);
         o.transform.SetParent(parent);
         foreach (var t in types) o.AddComponent(t);
         return o;

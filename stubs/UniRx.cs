@@ -29,7 +29,7 @@ namespace UniRx {
     public IDisposable Subscribe (IObserver<T> observer) { return subject.Subscribe (observer); }
   }
 
-  public class CompositeDisposable : IDisposable {
+  public class CompositeDisposable {
     readonly List<IDisposable> list = new List<IDisposable> ();
     public void Add (IDisposable item) { list.Add (item); }
     public void Clear () {
@@ -37,7 +37,6 @@ namespace UniRx {
       list.Clear ();
       foreach (var d in items) d.Dispose ();
     }
-    public void Dispose () { Clear (); }
   }
 
   public static class DisposableExtensions {

@@ -123,18 +123,17 @@ namespace UnityEngine {
   }
 
   public class Transform : Component {
-    internal Transform parentTransform;
     internal readonly List<Transform> children = new List<Transform> ();
     public Vector3 localPosition;
     public Vector3 localScale = Vector3.one;
     public Quaternion rotation = Quaternion.identity;
-    public Transform parent { get { return parentTransform; } }
+    public Transform parent { get; private set; }
     public int childCount { get { return children.Count; } }
     public Transform GetChild (int index) { return children[index]; }
     public Transform Find (string n) { return children.FirstOrDefault (c => c.name == n); }
     public void SetParent (Transform p) {
-      parentTransform?.children.Remove (this);
-      parentTransform = p;
+      parent?.children.Remove (this);
+      parent = p;
       p?.children.Add (this);
       gameObject.refresh ();
     }
@@ -218,7 +217,6 @@ namespace UnityEngine {
   // The phone's camera is a device: its texture stays blank.
   public class WebCamTexture : Texture {
     public bool isPlaying;
-    public WebCamTexture () { width = Screen.width; height = Screen.height; }
     public void Play () { isPlaying = true; }
     public void Stop () { isPlaying = false; }
   }
