@@ -16,6 +16,9 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
     public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
     {
         _sprite = _image.sprite;
+        // An image with no sprite is drawn as a plain rectangle, so all of it takes the raycast.
+        if (_sprite == null)
+            return true;
 
         var local = new Vector2();
         var rectTransform = (RectTransform) transform;

@@ -32,6 +32,7 @@ public class FireMode : MonoBehaviour
     public bool isCanShot, isPressedScreenBtn;
     public BoolReactiveProperty isAimMode, isLaserMode, isGreen;
     private CompositeDisposable disposobleTimersGame, disposobleShotAuto, disposoble;
+    private IDisposable shotTimer;
 
     private void OnEnable()
     {
@@ -43,6 +44,7 @@ public class FireMode : MonoBehaviour
         game.webCam.gameObject.SetActive(false);
         isAimMode.Value = false;
         disposobleTimersGame.Clear();
+        disposobleShotAuto.Clear();
         disposoble.Clear();
     }
     private void StartSet()
@@ -278,8 +280,8 @@ public class FireMode : MonoBehaviour
             }).AddTo(disposobleTimersGame);
         }
         // Cooldown timers are cleared when the component is disabled, and StartSet sets isCanShot
-        // back to true on the next enable, so firing is never left blocked.
-        Observable.Timer(TimeSpan.FromSeconds(weapon.timeShot)).Subscribe(_ => {
+        // back to true on the next enable, so firing is never left blocked; a reload cancels it.
+        shotTimer = Observable.Timer(TimeSpan.FromSeconds(weapon.timeShot)).Subscribe(_ => {
             isCanShot = true;
         }).AddTo(disposobleTimersGame);
     }
@@ -291,6 +293,7 @@ public class FireMode : MonoBehaviour
         else if (weapon.type != Weapon.Type.grenades)
             game.ui.reloadSnd.Play();
         isCanShot = false;
+        shotTimer?.Dispose();
         // A revolver drops every spent casing at reload rather than one per shot, so it makes one
         // casing per missing round.
         if (weapon.type == Weapon.Type.revolver)
@@ -359,6 +362,8 @@ public class FireMode : MonoBehaviour
         rb.AddForce(v, ForceMode.Impulse);
         rb.AddTorque(tor, ForceMode.Impulse);
         Destroy(b, 2.5f);
+        if (isGreen.Value && bu)
+            Destroy(bu.GetComponent<Renderer>().material, 2.5f);
     }
 
 }

@@ -107,8 +107,8 @@ public class UI : MonoBehaviour {
         game.rxPopup.init (1, game.castList[chooseItem]);
         game.rxPopup
           .getResult
+          .Where (r => r == ShowResult.Finished)
           .Take (1)
-          .Select (r => r == ShowResult.Finished)
           .Subscribe (_ => {
             game.rxPopup.gameObject.SetActive (false);
             // The reward is a fixed 300 coins, whatever the chosen item costs.
@@ -269,8 +269,8 @@ public class UI : MonoBehaviour {
     game.rxPopup.init (0,0);
     game.rxPopup
         .getResult
+        .Where (r => r == ShowResult.Finished)
         .Take (1)
-        .Select (r => r == ShowResult.Finished)
         .Subscribe (_ => {
           game.rxPopup.gameObject.SetActive (false);
           game.COIN.Value = game.COIN.Value + 300;

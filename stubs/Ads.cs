@@ -1,6 +1,6 @@
 // Stand-ins for the ad services: Unity Ads (UnityEngine.Advertisements) and the Google Mobile Ads
-// SDK's client. No ad network is reached: a rewarded ad is only printed and answers Finished, and
-// an ad request always fails to load.
+// SDK's client. No ad network is reached: a rewarded ad is only printed and answers `answer`
+// (Finished unless a test sets it), and an ad request always fails to load.
 using GoogleMobileAds.Api;
 using UnityEngine;
 
@@ -8,9 +8,10 @@ namespace UnityEngine.Advertisements {
   public enum ShowResult { Failed, Skipped, Finished }
   public class ShowOptions { public Action<ShowResult> resultCallback; }
   public static class Advertisement {
+    public static ShowResult answer = ShowResult.Finished;
     public static void Show (string placementId, ShowOptions showOptions) {
       Debug.Log ("ad shown: " + placementId);
-      showOptions.resultCallback (ShowResult.Finished);
+      showOptions.resultCallback (answer);
     }
   }
 }

@@ -89,6 +89,10 @@ public class FireTests : GameTest {
         Assert.Equal("11/12", ammo);
         run("wait 0.4");
         Assert.Equal("12/12", ammo);
+        run("FireMode.btnDownShot", "FireMode.btnReload", "wait 0.4", "FireMode.btnDownShot");
+        Assert.Equal("11/12", ammo);
+        run("wait 0.3");
+        Assert.Equal("12/12", ammo);
         scene.fireMode.ammoCurrent.Value = 1;
         run("FireMode.btnDownShot", "wait 0.3", "FireMode.btnDownShot");
         Assert.Equal("0/12", ammo);

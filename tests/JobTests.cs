@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,6 +17,7 @@ public abstract class GameTest {
         if (Directory.Exists(Application.persistentDataPath)) Directory.Delete(Application.persistentDataPath, true);
         PlayerPrefs.DeleteAll();
         VSharedPreferences.purchases.Clear();
+        Advertisement.answer = ShowResult.Finished;
         UniAndroidPermission.granted.Clear();
         Console.SetOut(log);
         scene = new Scene();
@@ -151,5 +153,11 @@ public class JobTests : GameTest {
         Assert.Equal(600, coins);
         Assert.False(scene.popup.gameObject.activeSelf);
         Assert.Equal(2, count("ad shown"));
+        Advertisement.answer = ShowResult.Skipped;
+        run("UI.btnShowAds", "RxPopup.btnShowAds", "UI.btnChoose 7", "RxPopup.btnShowAds");
+        Assert.Equal(600, coins);
+        Advertisement.answer = ShowResult.Finished;
+        run("RxPopup.btnShowAds");
+        Assert.Equal(900, coins);
     }
 }
