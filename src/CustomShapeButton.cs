@@ -22,7 +22,7 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
 
         var local = new Vector2();
         var rectTransform = (RectTransform) transform;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform) transform, sp, eventCamera, out local);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, sp, eventCamera, out local);
 
         // Moves the point from pivot-relative to bottom-left-relative coordinates, matching
         // texture pixel order.
