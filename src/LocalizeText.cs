@@ -6,7 +6,7 @@ public class LocalizeText : MonoBehaviour {
     private void Awake() {
         // Only Russian systems replace the text; all others keep the text set on the component.
         // Writing NEWLINE in the field gives a line break.
-        if(Application.systemLanguage.ToString() == "Russian")
+        if(Application.systemLanguage == SystemLanguage.Russian)
             GetComponent<Text>().text = text_ru.Replace("NEWLINE","\n");
     }
 }
