@@ -177,8 +177,8 @@ public class UI : MonoBehaviour {
   void showPage (int n) {
     // Each page is 1280 units wide, and page n sits at x = -1280·n (page 2 at -2560). Pages run
     // from 0 to 2.
-    float showRect = 1280f;
-    mainPageRect.DOLocalMoveX (-showRect * n, .3f);
+    float pageWidth = 1280f;
+    mainPageRect.DOLocalMoveX (-pageWidth * n, .3f);
     leftBtn.interactable = !(n == 0);
     leftBtn.image.sprite = n == 0 ? leftRightSpriteList[0] : leftRightSpriteList[1];
     rightBtn.interactable = !(n == 2);
